@@ -1,0 +1,197 @@
+namespace Velverix.MediaSync.WpfClient40.Code
+{
+
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Net;
+    using System.Reflection;
+    using Velverix.MediaSync.WpfClient40.Properties;
+    using log4net;
+    using global::WpfClient40.DB.Entities;
+
+    class FileManager
+    {
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private const int FILE_STATS_INTERVAL = 5;
+
+        private SimpleCipher cipher;
+        private UpdateManager context;
+
+        public static string MediaPath
+        {
+            get { return Settings.Default.MediaPath + "\\media"; }
+        }
+        private readonly long FREE_BYTES_LIMIT = 200;
+        private readonly long AVERAGE_FILE_SIZE = 25;
+        public FileManager(UpdateManager context)
+        {
+            this.context = context;
+            cipher = new SimpleCipher();
+        }
+
+        private Boolean DownloadMedia(MediaEntity media)
+        {
+            context.fileDownloading();
+
+            Log.Debug("Downloading " + media.FileName);
+            if (IsEnoughSpace())
+            {
+                string filePath = GetMediaFilePath(media.FileName);
+                if (filePath == null)
+                {
+                    Log.Warn("Invalid file name: " + media.FileName);
+                    return false;
+                }
+
+                string token = Settings.Default.Token;
+                string address = global::Velverix.MediaSync.WpfClient40.Version.VersionInfo.HostUrl + "/update?token=" + token + "&filename=" + media.FileName;
+                WebClient client = new WebClient();
+
+                if(!String.IsNullOrEmpty(Settings.Default.ProxyServer) && !String.IsNullOrEmpty(Settings.Default.ProxyPort))
+                {
+                    WebProxy myProxy = new WebProxy(Settings.Default.ProxyServer + ":" + Settings.Default.ProxyPort);
+                    client.Proxy = myProxy; 
+                }
+
+                Byte[] decryptedData = client.DownloadData(address);
+
+                Log.Debug("Finished downloading");
+                // Hash is taken over the plain downloaded bytes, and only matching data is
+                // encrypted and written, so a bad download leaves no file and is retried on the
+                // next update.
+                string hash = decryptedData.GetMd5Hash();
+
+                if (media.Hash.Equals(hash))
+                {
+                    Byte[] data = cipher.Encrypt(decryptedData);
+                    File.WriteAllBytes(filePath, data);
+                    return true;
+                }
+                else
+                {
+                    Log.Warn("Wrong hash!");
+                }
+            }
+            return false;
+        }
+
+        public int UpdateMediaFiles(List<MediaEntity> list, MainWindow mainWindow)
+        {
+            int downloadesFiles = 0;
+            if (list != null)
+            {
+                if (!Directory.Exists(MediaPath))
+                {
+                    Directory.CreateDirectory(MediaPath);
+                }
+
+                HashSet<string> hs = new HashSet<string>();
+                foreach (string ss in Directory.GetFiles(MediaPath))
+                {
+                    hs.Add(ss.Split('\\').Last());
+                }
+
+                foreach (MediaEntity me in list)
+                {
+                    if(hs.Contains(me.FileName))
+                    {
+                        downloadesFiles++;
+                    }
+                }
+
+                int alreadyDownloaded = downloadesFiles;
+
+                foreach (MediaEntity media in list)
+                {
+                    if (!hs.Contains(media.FileName))
+                    {
+                        // Progress counts only files that are missing; with 10 listed and 4
+                        // present, the first download shows 1 of 6.
+                        mainWindow.playerView.Message = string.Format(Localization.FileDownloadingProgress, downloadesFiles - alreadyDownloaded + 1, list.Count - alreadyDownloaded);
+
+                        if (DownloadMedia(media))
+                        {
+                            downloadesFiles++;
+
+                            // Stats are posted every FILE_STATS_INTERVAL files by total count,
+                            // including files present before, so with 3 present the post comes
+                            // after the second new download.
+                            if (downloadesFiles % FILE_STATS_INTERVAL == 0)
+                            {
+                                UpdateManager.PostFileStats(downloadesFiles);
+                            }
+                        }
+                    }
+                }
+            }
+            return downloadesFiles;
+        }
+
+        public void CleanFiles(List<MediaEntity> media, List<MediaEntity> message)
+        {
+            HashSet<string> hs = new HashSet<string>();
+            foreach (string ss in Directory.GetFiles(MediaPath))
+            {
+                hs.Add(ss.Split('\\').Last());
+            }
+
+            foreach (MediaEntity med in media)
+            {
+                hs.Remove(med.FileName);
+            }
+
+            foreach (MediaEntity med in message)
+            {
+                hs.Remove(med.FileName);
+            }
+
+            foreach (String s in hs)
+            {
+                // Deletes every file in the folder that is neither in the media list nor the
+                // message list.
+                File.Delete(MediaPath + "\\" + s);
+            }
+        }
+
+        private static string GetMediaFilePath(string fileName)
+        {
+            if (String.IsNullOrEmpty(fileName))
+            {
+                return null;
+            }
+            string basePath = Path.GetFullPath(MediaPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string fullPath = Path.GetFullPath(Path.Combine(basePath, fileName));
+            // Rejects names that resolve outside the media folder, such as through "..", or to the
+            // folder itself.
+            if (!fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase) || fullPath.Length == basePath.Length)
+            {
+                return null;
+            }
+            return fullPath;
+        }
+
+        public bool IsEnoughSpace()
+        {
+            String directory = System.Environment.CurrentDirectory;
+            // Both limits are in megabytes, since GetTotalFreeSpace divides by 1048576; at least
+            // 225 MB must be free.
+            return GetTotalFreeSpace(directory) >= FREE_BYTES_LIMIT + AVERAGE_FILE_SIZE;
+        }
+
+        private long GetTotalFreeSpace(String path)
+        {
+            foreach (DriveInfo drive in DriveInfo.GetDrives())
+            {
+                if (drive.IsReady && path.StartsWith(drive.Name))
+                {
+                    // Whole megabytes, rounded down.
+                    return drive.AvailableFreeSpace / 1048576;
+                }
+            }
+            // -1 when no ready drive matches the path, which always fails the space check.
+            return -1;
+        }
+    }
+}
