@@ -13,6 +13,7 @@ using Microsoft.Win32;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 
+[assembly: log4net.Config.XmlConfigurator(Watch = true)]
 
 namespace Velverix.MediaSync.WpfClient40 {
     /// <summary>
@@ -117,6 +118,9 @@ namespace Velverix.MediaSync.WpfClient40 {
         private void ClearTempFiles()
         {
             var di = new System.IO.DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\AprMedia\");
+            // On a first start the folder does not exist yet; the players write their temporary
+            // files into it.
+            di.Create();
             var tempFiles = di.GetFiles("*.mp3").Where(p => (p.Extension == ".mp3")).ToArray();
 
             foreach (var f in tempFiles)

@@ -18,6 +18,7 @@ using Velverix.MediaSync.WpfClient40.Code.Timers;
 using Velverix.MediaSync.WpfClient40.Database;
 using Velverix.MediaSync.WpfClient40.Models;
 using Velverix.MediaSync.WpfClient40.Properties;
+using Localization = Velverix.MediaSync.WpfClient40.Properties.Localization;
 using Velverix.MediaSync.WpfClient40.Version;
 using log4net;
 using System.ComponentModel;

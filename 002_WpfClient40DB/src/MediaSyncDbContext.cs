@@ -1,4 +1,5 @@
 using System.Data.Entity;
+using System.IO;
 using WpfClient40.DB.Entities;
 
 namespace WpfClient40.DB
@@ -9,6 +10,18 @@ namespace WpfClient40.DB
     /// </summary>
     public class MediaSyncDbContext : DbContext
     {
+        private static readonly object schemaLock = new object();
+        private static bool schemaReady;
+
+        /// <summary>
+        /// The SQLite provider cannot create a database, so EF's initializer is off and the
+        /// shipped Schema.sql creates the tables that are missing.
+        /// </summary>
+        static MediaSyncDbContext()
+        {
+            Database.SetInitializer<MediaSyncDbContext>(null);
+        }
+
         /// <summary>
         /// The connection string is looked up by the name "MSConnectionString" in the application
         /// config.
@@ -19,6 +32,18 @@ namespace WpfClient40.DB
              // Navigation properties load on first access, which only works while this context is
              // still alive.
              Configuration.LazyLoadingEnabled = true;
+
+            lock (schemaLock)
+            {
+                if (!schemaReady)
+                {
+                    using (var reader = new StreamReader(typeof(MediaSyncDbContext).Assembly.GetManifestResourceStream("WpfClient40.DB.Schema.sql")))
+                    {
+                        Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction, reader.ReadToEnd());
+                    }
+                    schemaReady = true;
+                }
+            }
         }
 
         public DbSet<HistoryEntity> HistoryEntities { get; set; }

@@ -19,9 +19,6 @@ namespace Velverix.MediaSync.WpfClient40.Views
         {
             InitializeComponent();
 
-            this.musicClimates = DbAdapter.GetMusicClimates();
-            this.climateListBox.ItemsSource = this.musicClimates;
-
             UpdateUI();
         }
 
@@ -42,12 +39,20 @@ namespace Velverix.MediaSync.WpfClient40.Views
             climateSwitch_IsCheckedChanged(null, null);
             filterSwitch_IsCheckedChanged(null, null);
 
+            // The types and climates are reloaded, as a sync can add some. The handlers are
+            // detached meanwhile, so replacing a list does not save its cleared selection.
+            this.typeComboBox.SelectionChanged -= typeComboBox_SelectionChanged;
+            this.typeComboBox.ItemsSource = DbAdapter.GetMediaTypes();
+            this.typeComboBox.SelectionChanged += typeComboBox_SelectionChanged;
             typeComboBox.SelectedIndex = Settings.Default.PrefFilterTypeList;
 
             // Detached while restoring, so adding saved items does not write a partial mask back
             // to the settings.
             this.climateListBox.SelectionChanged -= climateListBox_SelectionChanged;
             {
+                this.musicClimates = DbAdapter.GetMusicClimates();
+                this.climateListBox.ItemsSource = this.musicClimates;
+
                 // Bit n of the mask selects climate Id n+1. For example 5 (binary 101) selects Ids
                 // 1 and 3. A mask of 0 or less selects nothing.
                 var select = Settings.Default.PrefFilterClimateMultiList;

@@ -13,6 +13,7 @@ using Velverix.MediaSync.WpfClient40.Code;
 using Velverix.MediaSync.WpfClient40.Database;
 using Velverix.MediaSync.WpfClient40.Player;
 using Velverix.MediaSync.WpfClient40.Properties;
+using Localization = Velverix.MediaSync.WpfClient40.Properties.Localization;
 
 namespace Velverix.MediaSync.WpfClient40.Views
 {

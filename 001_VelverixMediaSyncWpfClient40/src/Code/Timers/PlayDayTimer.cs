@@ -128,8 +128,8 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
                 if (nextEvent == null)
                 {
                     // On later days only the start is scheduled; the stop for that day is found
-                    // once the start has fired.
-                    for (int i = 0; i < 6; i++)
+                    // once the start has fired. The seventh day is today's weekday a week later.
+                    for (int i = 0; i < 7; i++)
                     {
                         dayOfWeek = dayOfWeek.NextDay();
                         now = now.AddDays(1);

@@ -76,9 +76,9 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
                 }
                 else
                 {
-                    // Searches at most the six following days, taking the earliest layer on each,
-                    // so an event set only on today's weekday at an earlier time is never found.
-                    for (int i = 0; i < 6; i++)
+                    // Searches the seven following days, taking the earliest layer on each; the
+                    // seventh is today's weekday a week later.
+                    for (int i = 0; i < 7; i++)
                     {
                         dayOfWeek = dayOfWeek.NextDay();
                         // Only the date part of now is used for these days; VolumeEvent takes the

@@ -1,0 +1,90 @@
+-- Schema of the client's SQLite database, run by MediaSyncDbContext when its tables are missing.
+CREATE TABLE IF NOT EXISTS MusicClimateEntities (
+    Id INTEGER NOT NULL PRIMARY KEY,
+    Name TEXT
+);
+CREATE TABLE IF NOT EXISTS MediaEntities (
+    FileId INTEGER NOT NULL PRIMARY KEY,
+    FileName TEXT,
+    Hash TEXT,
+    Title TEXT,
+    Artist TEXT,
+    Genre TEXT,
+    IsMessage int NOT NULL DEFAULT 0,
+    IsFavourite int NOT NULL DEFAULT 0,
+    MusicClimate INTEGER REFERENCES MusicClimateEntities (Id) ON DELETE SET NULL
+);
+CREATE TABLE IF NOT EXISTS HistoryEntities (
+    Id INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+    FileId INTEGER NOT NULL REFERENCES MediaEntities (FileId) ON DELETE CASCADE,
+    PlayDuration INTEGER NOT NULL,
+    TimeStamp INTEGER NOT NULL,
+    IsSent int NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS LikeQueueEntities (
+    Id INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+    FileName TEXT,
+    Type int NOT NULL
+);
+CREATE TABLE IF NOT EXISTS PlaylistEntities (
+    Id INTEGER NOT NULL PRIMARY KEY,
+    Name TEXT,
+    Properties int NOT NULL DEFAULT 0,
+    FiltrationBlocked int NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS MediaToPlaylistEntities (
+    Id INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+    MediaId INTEGER NOT NULL REFERENCES MediaEntities (FileId) ON DELETE CASCADE,
+    PlaylistId INTEGER NOT NULL REFERENCES PlaylistEntities (Id) ON DELETE CASCADE
+);
+CREATE TABLE IF NOT EXISTS MediaLayerEntities (
+    Id INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+    StartDate INTEGER,
+    EndDate INTEGER,
+    StartTime INTEGER,
+    EndTime INTEGER,
+    HowOftenMedia INTEGER
+);
+CREATE TABLE IF NOT EXISTS MediaToMediaLayerEntities (
+    Id INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+    MediaId INTEGER NOT NULL REFERENCES MediaEntities (FileId) ON DELETE CASCADE,
+    MediaLayerId INTEGER NOT NULL REFERENCES MediaLayerEntities (Id) ON DELETE CASCADE
+);
+CREATE TABLE IF NOT EXISTS MessageLayerEntities (
+    Id INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+    StartDate INTEGER,
+    EndDate INTEGER,
+    StartTime INTEGER,
+    EndTime INTEGER,
+    MediaId INTEGER NOT NULL REFERENCES MediaEntities (FileId) ON DELETE CASCADE,
+    HowOftenMedia INTEGER,
+    HowOftenMinutes INTEGER,
+    OncePlay int NOT NULL DEFAULT 0,
+    StartStopDays INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS PlayDayEntities (
+    Id INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+    DayOfWeek int NOT NULL,
+    StartTime INTEGER NOT NULL,
+    EndTime INTEGER NOT NULL
+);
+CREATE TABLE IF NOT EXISTS VolumeLayerEntities (
+    Id INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+    DayOfWeek int NOT NULL,
+    StartTime INTEGER NOT NULL,
+    Volume INTEGER NOT NULL
+);
+CREATE TABLE IF NOT EXISTS SpecialLayerEntities (
+    Id INTEGER NOT NULL PRIMARY KEY,
+    Name TEXT
+);
+CREATE TABLE IF NOT EXISTS PopupMessageEntities (
+    MessageId INTEGER NOT NULL PRIMARY KEY,
+    Text TEXT,
+    TimeOut INTEGER NOT NULL
+);
+CREATE TABLE IF NOT EXISTS SchemaInfoEntities (
+    Id INTEGER NOT NULL PRIMARY KEY,
+    LastModified datetime NOT NULL,
+    SchemaId INTEGER NOT NULL
+);
