@@ -18,6 +18,7 @@ namespace Velverix.MediaSync.WpfClient40.Tests
     /// media folder count as downloaded.
     /// </summary>
     [Collection(TestDatabase.Name)]
+    [Trait("Category", "Database")]
     public class PlaylistManagerTests
     {
         private const long PlaylistId = 900;

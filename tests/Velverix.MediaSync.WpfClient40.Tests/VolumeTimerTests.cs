@@ -10,6 +10,7 @@ using Xunit;
 namespace Velverix.MediaSync.WpfClient40.Tests
 {
     [Collection(TestDatabase.Name)]
+    [Trait("Category", "Database")]
     public class VolumeTimerTests
     {
         [Fact]
