@@ -43,5 +43,17 @@ namespace Velverix.MediaSync.WpfClient40.Tests
             Assert.True(timer.Enabled);
             Assert.Equal(1.0, VolumeManager.Instance.Volume);
         }
+
+        [Fact]
+        public void FindsTodaysWeekdayAWeekLaterWhenItsLayersHavePassed()
+        {
+            DateTime now = DateTime.Now;
+            DbAdapter.ReplaceVolumeLayers(new List<VolumeLayerEntity>
+            {
+                new VolumeLayerEntity() { DayOfWeek = (int)now.DayOfWeek, StartTime = 0, Volume = 4 },
+            });
+
+            Assert.True(new VolumeTimer().Enabled);
+        }
     }
 }
