@@ -50,12 +50,9 @@ namespace Velverix.MediaSync.WpfClient40.Models
 			e.HowOftenMedia = HowOftenMedia == 0 ? null : HowOftenMedia;
 
 			db.MediaLayerEntities.Add(e);
+			// One AddRange and one save, as DbAdapter stores playlist files; the rows keep this order.
+			db.MediaToMediaLayerEntities.AddRange((FileIds ?? new List<long>()).Select(fileId => new MediaToMediaLayerEntity() { MediaId = fileId, MediaLayerEntity = e }));
 			db.SaveChanges();
-			foreach (var fileId in FileIds ?? new List<long>())
-			{
-				db.MediaToMediaLayerEntities.Add(new MediaToMediaLayerEntity() { MediaId = fileId, MediaLayerId = e.Id });
-				db.SaveChanges();
-			}
 			return e;
 		}
 
