@@ -279,7 +279,7 @@ namespace Velverix.MediaSync.WpfClient40
                     }
                 }
 
-                // Fresh settings so the tutorial and version dialogs use only the OK label.
+                // Fresh settings so the tutorial dialogs use only the OK label.
                 settings = new MetroDialogSettings();
                 settings.AffirmativeButtonText = Localization.OK;                
                 // Only an acknowledged tutorial message is reported back by its id.
@@ -304,6 +304,9 @@ namespace Velverix.MediaSync.WpfClient40
                 {
                     var title = Localization.AppUpdate;
                     var message = string.Format(Localization.AppUpdateMessage, Settings.Default.NewVersionName);
+                    settings.AffirmativeButtonText = Localization.Yes;
+                    settings.NegativeButtonText = Localization.No;
+                    settings.FirstAuxiliaryButtonText = Localization.Cancel;
                     var result = await DialogManager.ShowMessageAsync(this, title, message, MessageDialogStyle.AffirmativeAndNegativeAndSingleAuxiliary, settings);
 
                     if (result == MessageDialogResult.Affirmative)

@@ -175,8 +175,9 @@ namespace Velverix.MediaSync.WpfClient40.Code {
                 mp.FadeOut();
 
                 // A following music track starts now and overlaps the fade-out for a crossfade; a
-                // following message waits for mp_Completed so it does not play over the music.
-                if (nextTrack.IsMessage == 0)
+                // following message, or no track yet, waits for mp_Completed so it does not play
+                // over the music.
+                if (nextTrack != null && nextTrack.IsMessage == 0)
                 {
                     PlayNextTrack();
                 }
@@ -308,7 +309,8 @@ namespace Velverix.MediaSync.WpfClient40.Code {
         private void PlayNextTrack()
         {
             // Tries at most FAILED_MEDIA_COUNT tracks whose player fails to set up; a null track
-            // stops at once.
+            // stops at once. Unless a player starts, nothing is left playing and the state is IDLE.
+            state = FadingMediaPlayerState.IDLE;
             for (int i = 0; i < FAILED_MEDIA_COUNT; i++)
             {
                 MediaEntity nextTrack = listener.GetNextTrack(false);

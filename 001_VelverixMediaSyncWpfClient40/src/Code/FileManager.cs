@@ -46,16 +46,18 @@ namespace Velverix.MediaSync.WpfClient40.Code
                 }
 
                 string token = Settings.Default.Token;
-                string address = global::Velverix.MediaSync.WpfClient40.Version.VersionInfo.HostUrl + "/update?token=" + token + "&filename=" + media.FileName;
-                WebClient client = new WebClient();
-
-                if(!String.IsNullOrEmpty(Settings.Default.ProxyServer) && !String.IsNullOrEmpty(Settings.Default.ProxyPort))
+                string address = global::Velverix.MediaSync.WpfClient40.Version.VersionInfo.HostUrl + "/update?token=" + token + "&filename=" + Uri.EscapeDataString(media.FileName);
+                Byte[] decryptedData;
+                using (WebClient client = new WebClient())
                 {
-                    WebProxy myProxy = new WebProxy(Settings.Default.ProxyServer + ":" + Settings.Default.ProxyPort);
-                    client.Proxy = myProxy; 
-                }
+                    if(!String.IsNullOrEmpty(Settings.Default.ProxyServer) && !String.IsNullOrEmpty(Settings.Default.ProxyPort))
+                    {
+                        WebProxy myProxy = new WebProxy(Settings.Default.ProxyServer + ":" + Settings.Default.ProxyPort);
+                        client.Proxy = myProxy; 
+                    }
 
-                Byte[] decryptedData = client.DownloadData(address);
+                    decryptedData = client.DownloadData(address);
+                }
 
                 Log.Debug("Finished downloading");
                 // Hash is taken over the plain downloaded bytes, and only matching data is
@@ -174,7 +176,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
 
         public bool IsEnoughSpace()
         {
-            String directory = System.Environment.CurrentDirectory;
+            String directory = Path.GetFullPath(MediaPath);
             // Both limits are in megabytes, since GetTotalFreeSpace divides by 1048576; at least
             // 225 MB must be free.
             return GetTotalFreeSpace(directory) >= FREE_BYTES_LIMIT + AVERAGE_FILE_SIZE;

@@ -116,7 +116,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
 
                     if (update.Schedule.DefaultPlaylist != Settings.Default.DefaultPlaylistId)
                     {
-                        PlaylistJSON playlist = update.Playlists.Where(p => p.Id == update.Schedule.DefaultPlaylist).FirstOrDefault();
+                        PlaylistJSON playlist = update.Playlists?.Where(p => p.Id == update.Schedule.DefaultPlaylist).FirstOrDefault();
                         if (playlist != null)
                         {
                             var medias = update.MediaList.ToDictionary(m => m.FileId, m => m.FileName);
@@ -142,7 +142,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
                 {
                     List<long> currentPlaylist = DbAdapter.GetPlaylistFiles(update.Schedule.DefaultPlaylist).Select(x => x.FileId).ToList();
                     currentPlaylist.Sort();
-                    PlaylistJSON jsonPlaylist = update.Playlists.FirstOrDefault(x => x.Id == update.Schedule.DefaultPlaylist);
+                    PlaylistJSON jsonPlaylist = update.Playlists?.FirstOrDefault(x => x.Id == update.Schedule.DefaultPlaylist);
                     if (jsonPlaylist != null)
                     {
                         jsonPlaylist.FileIds.Sort();
@@ -194,7 +194,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
                     mainWindow.Dispatcher.Invoke(new Action(() => mainWindow.UpdateTimers()));
                 }
 
-                if (update.DeviceSettings.DownloadHours != null)
+                if (update.DeviceSettings.DownloadHours != null && update.DeviceSettings.DownloadHours.Count > 0)
                 {
                     PlayDayJSON downloadHours = update.DeviceSettings.DownloadHours.FirstOrDefault();
                     TimeSpan current = DateTime.Now.TimeOfDay;
@@ -466,7 +466,11 @@ namespace Velverix.MediaSync.WpfClient40.Code
                 request.AddParameter("like", like);
                 request.AddParameter("token", token);
 
-                client.Execute<OperationResult<DeviceResponse>>(request);
+                IRestResponse<OperationResult<DeviceResponse>> response = client.Execute<OperationResult<DeviceResponse>>(request);
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    DbAdapter.InsertLike(file, like);
+                }
             }
             catch
             {
@@ -614,7 +618,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
         #region Utils
         private static List<MediaEntity> SortMediaToDownload(Update update)
         {
-            PlaylistJSON playlist = update.Playlists.Where(x => x.Id == update.Schedule.DefaultPlaylist).FirstOrDefault();
+            PlaylistJSON playlist = update.Playlists?.Where(x => x.Id == update.Schedule?.DefaultPlaylist).FirstOrDefault();
             if (playlist != null)
             {
                 HashSet<long> defaultPlaylistSet = new HashSet<long>(playlist.FileIds);

@@ -52,6 +52,7 @@ namespace Velverix.MediaSync.WpfClient40.Views
             {
                 this.musicClimates = DbAdapter.GetMusicClimates();
                 this.climateListBox.ItemsSource = this.musicClimates;
+                this.climateListBox.SelectedItems.Clear();
 
                 // Bit n of the mask selects climate Id n+1. For example 5 (binary 101) selects Ids
                 // 1 and 3. A mask of 0 or less selects nothing.

@@ -273,9 +273,9 @@ namespace Velverix.MediaSync.WpfClient40.Views
             if (this.mediaPlayerService != null)
             {
                 MediaPlayerService.MediaProgress progress = this.mediaPlayerService.GetProgress();
-                // Messages cannot be disliked. For a favourite, a dislike only removes it from
-                // favourites.
-                if (progress.Media.IsMessage == 0)
+                // Messages, and nothing playing, cannot be disliked. For a favourite, a dislike
+                // only removes it from favourites.
+                if (progress != null && progress.Media.IsMessage == 0)
                 {
                     if (progress.Media.IsFavourite == 1)
                         this.mediaPlayerService.RemoveFromFavourites();
