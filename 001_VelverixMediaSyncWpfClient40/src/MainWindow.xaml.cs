@@ -31,7 +31,7 @@ namespace Velverix.MediaSync.WpfClient40
         private Timer updateTimer;
         public NetWorker NetWorker { get; private set; }
         private ProgressDialogController dialogController;
-        private MediaSyncTimer playDayTimer;
+        private MediaSyncTimer mediaSyncTimer;
 
         /// <summary>
         /// inicializace aplikace - pokud jsou nastavení k upgradu, upgradují se - poté se vytvoří síťový worker
@@ -74,7 +74,7 @@ namespace Velverix.MediaSync.WpfClient40
         {
             // The play timer is created before the media path check, whose folder dialog can block
             // this handler for as long as no writable folder is chosen.
-            playDayTimer = new MediaSyncTimer(this);
+            mediaSyncTimer = new MediaSyncTimer(this);
             CheckMediaPath();
             // UpdateFrequency is in minutes and is converted to milliseconds, e.g. 5 gives 5 * 60
             // * 1000 = 300000 ms.
@@ -98,7 +98,7 @@ namespace Velverix.MediaSync.WpfClient40
         /// </summary>
         private void settingsBarButton_Click(object sender, RoutedEventArgs e)
         {
-            ToggleFlayout(settingsFlyout);
+            ToggleFlyout(settingsFlyout);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace Velverix.MediaSync.WpfClient40
         {
             // Opening About restarts the GodMode click count.
             GodMode.Instance.ResetClicks();
-            ToggleFlayout(aboutFlyout);
+            ToggleFlyout(aboutFlyout);
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Velverix.MediaSync.WpfClient40
             // playing.
             if (!Settings.Default.BlockPlaylistChange && !playerView.IsMediaPlayerPlaying())
             {
-                ToggleFlayout(playlistFlyout);
+                ToggleFlyout(playlistFlyout);
             }
         }
 
@@ -143,7 +143,7 @@ namespace Velverix.MediaSync.WpfClient40
 
             if (!Settings.Default.BlockPlaylistChange && !isPlaylistBlocked && !playerView.IsMediaPlayerPlaying())
             {
-                ToggleFlayout(filterFlyout);
+                ToggleFlyout(filterFlyout);
             }
         }
 
@@ -153,12 +153,12 @@ namespace Velverix.MediaSync.WpfClient40
         /// pokud je zavřený tak ho otevře
         /// </summary>
         /// <param name="flyout"></param>
-        private void ToggleFlayout(Flyout flyout)
+        private void ToggleFlyout(Flyout flyout)
         {
-            // The state is read before CloseAllFlayouts resets it, so a click on the open flyout's
+            // The state is read before CloseAllFlyouts resets it, so a click on the open flyout's
             // button just closes it.
             var isOpen = flyout.IsOpen;
-            CloseAllFlayouts();
+            CloseAllFlyouts();
 
             if (!isOpen)
             {
@@ -169,7 +169,7 @@ namespace Velverix.MediaSync.WpfClient40
         /// <summary>
         /// zavře všechny flyouty
         /// </summary>
-        private void CloseAllFlayouts()
+        private void CloseAllFlyouts()
         {
             playlistFlyout.IsOpen = false;
             filterFlyout.IsOpen = false;
@@ -213,9 +213,9 @@ namespace Velverix.MediaSync.WpfClient40
         private bool CheckDirectoryForWriteAccess(string path)
         {
             // The probe is a file named "tmp" inside the folder, written and then deleted.
-            string directory = path + "\\tmp";
+            string testFile = path + "\\tmp";
             var permissionSet = new PermissionSet(PermissionState.None);
-            var writePermission = new FileIOPermission(FileIOPermissionAccess.Write, directory);
+            var writePermission = new FileIOPermission(FileIOPermissionAccess.Write, testFile);
             permissionSet.AddPermission(writePermission);
 
             // Under full trust the current domain grants every permission, so the real test is the
@@ -224,14 +224,14 @@ namespace Velverix.MediaSync.WpfClient40
             {
                 try
                 {
-                    using (var fs = new FileStream(Path.Combine(directory), FileMode.Create))
+                    using (var fs = new FileStream(testFile, FileMode.Create))
                     {
                         using (var sw = new StreamWriter(fs))
                         {
                             sw.WriteLine("test");
                         }
                     }
-                    File.Delete(directory);
+                    File.Delete(testFile);
                     return true;
                 }
                 catch (Exception)
@@ -296,7 +296,7 @@ namespace Velverix.MediaSync.WpfClient40
                 // has saved a new value.
                 if (updateTimer.Interval != Settings.Default.UpdateFrequency * 60 * 1000)
                 {
-                    updateTimer.Interval = Settings.Default.UpdateFrequency * 60 * 1000; ;
+                    updateTimer.Interval = Settings.Default.UpdateFrequency * 60 * 1000;
                 }
 
                 // A non-empty NewVersionName means a newer installer can be downloaded.
@@ -432,7 +432,7 @@ namespace Velverix.MediaSync.WpfClient40
         /// </summary>
         public void UpdateTimers()
         {
-            playDayTimer.UpdateTimer();
+            mediaSyncTimer.UpdateTimer();
         }
 
         /// <summary>
