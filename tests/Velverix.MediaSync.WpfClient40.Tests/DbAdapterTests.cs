@@ -120,7 +120,7 @@ namespace Velverix.MediaSync.WpfClient40.Tests
         public void ReplaceMediaKeepsHistoryAndFavouritesOfKeptTracks()
         {
             DbAdapter.ReplaceMedia(new List<MediaEntity> { Media(31, "a.mp3"), Media(32, "b.mp3") });
-            DbAdapter.SetSentHistory(DbAdapter.GetNotSentHistries());
+            DbAdapter.SetSentHistory(DbAdapter.GetNotSentHistories());
             DbAdapter.SetAsFavourites(new List<long> { 31 });
             DbAdapter.AddHistory(31, 1000, 60);
             DbAdapter.AddHistory(32, 2000, 60);
@@ -130,10 +130,10 @@ namespace Velverix.MediaSync.WpfClient40.Tests
             var media = Assert.Single(DbAdapter.GetMedia());
             Assert.Equal("new.mp3", media.FileName);
             Assert.Equal(1, media.IsFavourite);
-            var history = Assert.Single(DbAdapter.GetNotSentHistries());
+            var history = Assert.Single(DbAdapter.GetNotSentHistories());
             Assert.Equal(31, history.FileId);
             DbAdapter.SetSentHistory(new List<HistoryEntity> { history });
-            Assert.Empty(DbAdapter.GetNotSentHistries());
+            Assert.Empty(DbAdapter.GetNotSentHistories());
         }
     }
 }

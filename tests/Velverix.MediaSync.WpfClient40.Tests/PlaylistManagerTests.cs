@@ -77,9 +77,9 @@ namespace Velverix.MediaSync.WpfClient40.Tests
             manager.StartedPlaying(manager.GetNextTrack(false));
             Thread.Sleep(50);
             manager.StartedPlaying(manager.GetNextTrack(false));
-            Assert.True(DbAdapter.GetNotSentHistries().Single(x => x.FileId == 1).PlayDuration >= 50);
+            Assert.True(DbAdapter.GetNotSentHistories().Single(x => x.FileId == 1).PlayDuration >= 50);
             manager.Stop();
-            Assert.Single(DbAdapter.GetNotSentHistries(), x => x.FileId == 4);
+            Assert.Single(DbAdapter.GetNotSentHistories(), x => x.FileId == 4);
         }
 
         [Fact]

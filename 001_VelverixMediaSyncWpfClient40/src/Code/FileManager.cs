@@ -8,6 +8,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
     using System.Net;
     using System.Reflection;
     using Velverix.MediaSync.WpfClient40.Properties;
+    using Velverix.MediaSync.WpfClient40.Version;
     using log4net;
     using global::WpfClient40.DB.Entities;
 
@@ -17,23 +18,23 @@ namespace Velverix.MediaSync.WpfClient40.Code
         private const int FILE_STATS_INTERVAL = 5;
 
         private SimpleCipher cipher;
-        private UpdateManager context;
+        private UpdateManager updateManager;
 
         public static string MediaPath
         {
             get { return Settings.Default.MediaPath + "\\media"; }
         }
-        private readonly long FREE_BYTES_LIMIT = 200;
+        private readonly long FREE_MEGABYTES_LIMIT = 200;
         private readonly long AVERAGE_FILE_SIZE = 25;
-        public FileManager(UpdateManager context)
+        public FileManager(UpdateManager updateManager)
         {
-            this.context = context;
+            this.updateManager = updateManager;
             cipher = new SimpleCipher();
         }
 
         private Boolean DownloadMedia(MediaEntity media)
         {
-            context.fileDownloading();
+            updateManager.FileDownloading();
 
             Log.Debug("Downloading " + media.FileName);
             if (IsEnoughSpace())
@@ -46,14 +47,14 @@ namespace Velverix.MediaSync.WpfClient40.Code
                 }
 
                 string token = Settings.Default.Token;
-                string address = global::Velverix.MediaSync.WpfClient40.Version.VersionInfo.HostUrl + "/update?token=" + token + "&filename=" + Uri.EscapeDataString(media.FileName);
+                string address = VersionInfo.HostUrl + "/update?token=" + token + "&filename=" + Uri.EscapeDataString(media.FileName);
                 Byte[] decryptedData;
                 using (WebClient client = new WebClient())
                 {
                     if(!String.IsNullOrEmpty(Settings.Default.ProxyServer) && !String.IsNullOrEmpty(Settings.Default.ProxyPort))
                     {
-                        WebProxy myProxy = new WebProxy(Settings.Default.ProxyServer + ":" + Settings.Default.ProxyPort);
-                        client.Proxy = myProxy; 
+                        WebProxy proxy = new WebProxy(Settings.Default.ProxyServer + ":" + Settings.Default.ProxyPort);
+                        client.Proxy = proxy;
                     }
 
                     decryptedData = client.DownloadData(address);
@@ -81,7 +82,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
 
         public int UpdateMediaFiles(List<MediaEntity> list, MainWindow mainWindow)
         {
-            int downloadesFiles = 0;
+            int downloadedFiles = 0;
             if (list != null)
             {
                 if (!Directory.Exists(MediaPath))
@@ -89,71 +90,71 @@ namespace Velverix.MediaSync.WpfClient40.Code
                     Directory.CreateDirectory(MediaPath);
                 }
 
-                HashSet<string> hs = new HashSet<string>();
-                foreach (string ss in Directory.GetFiles(MediaPath))
+                HashSet<string> fileNames = new HashSet<string>();
+                foreach (string filePath in Directory.GetFiles(MediaPath))
                 {
-                    hs.Add(ss.Split('\\').Last());
+                    fileNames.Add(filePath.Split('\\').Last());
                 }
-
-                foreach (MediaEntity me in list)
-                {
-                    if(hs.Contains(me.FileName))
-                    {
-                        downloadesFiles++;
-                    }
-                }
-
-                int alreadyDownloaded = downloadesFiles;
 
                 foreach (MediaEntity media in list)
                 {
-                    if (!hs.Contains(media.FileName))
+                    if(fileNames.Contains(media.FileName))
+                    {
+                        downloadedFiles++;
+                    }
+                }
+
+                int alreadyDownloaded = downloadedFiles;
+
+                foreach (MediaEntity media in list)
+                {
+                    if (!fileNames.Contains(media.FileName))
                     {
                         // Progress counts only files that are missing; with 10 listed and 4
                         // present, the first download shows 1 of 6.
-                        mainWindow.playerView.Message = string.Format(Localization.FileDownloadingProgress, downloadesFiles - alreadyDownloaded + 1, list.Count - alreadyDownloaded);
+                        mainWindow.playerView.Message = string.Format(Localization.FileDownloadingProgress, downloadedFiles - alreadyDownloaded + 1, list.Count - alreadyDownloaded);
 
                         if (DownloadMedia(media))
                         {
-                            downloadesFiles++;
+                            downloadedFiles++;
 
                             // Stats are posted every FILE_STATS_INTERVAL files by total count,
                             // including files present before, so with 3 present the post comes
                             // after the second new download.
-                            if (downloadesFiles % FILE_STATS_INTERVAL == 0)
+                            if (downloadedFiles % FILE_STATS_INTERVAL == 0)
                             {
-                                UpdateManager.PostFileStats(downloadesFiles);
+                                UpdateManager.PostFileStats(downloadedFiles);
                             }
                         }
                     }
                 }
             }
-            return downloadesFiles;
+            return downloadedFiles;
         }
 
         public void CleanFiles(List<MediaEntity> media, List<MediaEntity> message)
         {
-            HashSet<string> hs = new HashSet<string>();
-            foreach (string ss in Directory.GetFiles(MediaPath))
+            HashSet<string> fileNames = new HashSet<string>();
+            foreach (string filePath in Directory.GetFiles(MediaPath))
             {
-                hs.Add(ss.Split('\\').Last());
+                fileNames.Add(filePath.Split('\\').Last());
             }
 
-            foreach (MediaEntity med in media)
+            foreach (MediaEntity entity in media)
             {
-                hs.Remove(med.FileName);
+                fileNames.Remove(entity.FileName);
             }
 
-            foreach (MediaEntity med in message)
+            foreach (MediaEntity entity in message)
             {
-                hs.Remove(med.FileName);
+                fileNames.Remove(entity.FileName);
             }
 
-            foreach (String s in hs)
+            foreach (String fileName in fileNames)
             {
                 // Deletes every file in the folder that is neither in the media list nor the
                 // message list.
-                File.Delete(MediaPath + "\\" + s);
+                File.Delete(MediaPath + "\\" + fileName);
             }
         }
 
@@ -179,7 +180,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
             String directory = Path.GetFullPath(MediaPath);
             // Both limits are in megabytes, since GetTotalFreeSpace divides by 1048576; at least
             // 225 MB must be free.
-            return GetTotalFreeSpace(directory) >= FREE_BYTES_LIMIT + AVERAGE_FILE_SIZE;
+            return GetTotalFreeSpace(directory) >= FREE_MEGABYTES_LIMIT + AVERAGE_FILE_SIZE;
         }
 
         private long GetTotalFreeSpace(String path)

@@ -25,7 +25,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
         static SimpleCipher cipher = new SimpleCipher();
 
         readonly MainWindow mainWindow;
-        bool showedDownloadBaloon;
+        bool showedDownloadBalloon;
 
         public UpdateManager(MainWindow mainWindow)
         {
@@ -34,22 +34,19 @@ namespace Velverix.MediaSync.WpfClient40.Code
 
         public void DoWork(bool downloadFiles)
         {
-            string token = null;
-            Update update = null;
-
             mainWindow.playerView.Message = Localization.Update;
 
-            token = Authorize();
+            string token = Authorize();
             PostQueuedLikes(token);
-            update = GetUpdate(token);
+            Update update = GetUpdate(token);
 
             Settings.Default.LastDate = cipher.Encrypt(DateTime.Now.Ticks.ToString());
 
             if (update.NewVersion)
             {
-                AppVersion currenVersion = AppVersion.CurrentVersion;
+                AppVersion currentVersion = AppVersion.CurrentVersion;
                 AppVersion newVersion = new AppVersion(update.Version);
-                if (newVersion.IsNewerThan(currenVersion))
+                if (newVersion.IsNewerThan(currentVersion))
                 {
                     Settings.Default.NewVersionName = update.Version;
                 }
@@ -63,7 +60,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
                 Settings.Default.NewVersionName = string.Empty;
             }
 
-            FileManager mediaList = new FileManager(this);
+            FileManager fileManager = new FileManager(this);
 
             bool scheduleFullUpdate = false;
 
@@ -240,20 +237,20 @@ namespace Velverix.MediaSync.WpfClient40.Code
 
             if (downloadFiles)
             {
-                showedDownloadBaloon = false;
+                showedDownloadBalloon = false;
 
-                int downloadedMedias = mediaList.UpdateMediaFiles(SortMediaToDownload(update), mainWindow);
-                int downloadedMessages = mediaList.UpdateMediaFiles(update.MessageList, mainWindow);
+                int downloadedMedias = fileManager.UpdateMediaFiles(SortMediaToDownload(update), mainWindow);
+                int downloadedMessages = fileManager.UpdateMediaFiles(update.MessageList, mainWindow);
 
                 mainWindow.playerView.Message = Localization.Update;
 
-                mediaList.CleanFiles(update.MediaList, update.MessageList);
+                fileManager.CleanFiles(update.MediaList, update.MessageList);
 
                 PostFileStats(downloadedMedias);
                 Log.Debug("Downloaded " + (downloadedMedias + downloadedMessages) + "/" + (update.MediaList.Count + update.MessageList.Count));
             }
 
-            List<HistoryEntity> historyListToSend = DbAdapter.GetNotSentHistries();
+            List<HistoryEntity> historyListToSend = DbAdapter.GetNotSentHistories();
 
             Log.Debug("UpdateTask: done");
 
@@ -622,9 +619,9 @@ namespace Velverix.MediaSync.WpfClient40.Code
             if (playlist != null)
             {
                 HashSet<long> defaultPlaylistSet = new HashSet<long>(playlist.FileIds);
-                List<MediaEntity> d = update.MediaList.Where(x => defaultPlaylistSet.Contains(x.FileId)).ToList();
-                d.AddRange(update.MediaList.Where(x => !defaultPlaylistSet.Contains(x.FileId)));
-                return d;
+                List<MediaEntity> sortedMedia = update.MediaList.Where(x => defaultPlaylistSet.Contains(x.FileId)).ToList();
+                sortedMedia.AddRange(update.MediaList.Where(x => !defaultPlaylistSet.Contains(x.FileId)));
+                return sortedMedia;
             }
 
             return update.MediaList;
@@ -636,11 +633,11 @@ namespace Velverix.MediaSync.WpfClient40.Code
             {
                 string validityTicks = cipher.Decrypt(Settings.Default.ValidityDate);
                 DateTime validity = new DateTime(validityTicks != "" ? long.Parse(validityTicks) : 0);
-                string lastkDatelTicks = cipher.Decrypt(Settings.Default.LastDate);
-                DateTime lastk = new DateTime(lastkDatelTicks != "" ? long.Parse(lastkDatelTicks) : 0);
+                string lastDateTicks = cipher.Decrypt(Settings.Default.LastDate);
+                DateTime lastDate = new DateTime(lastDateTicks != "" ? long.Parse(lastDateTicks) : 0);
                 DateTime now = DateTime.Now;
 
-                if (now < lastk)
+                if (now < lastDate)
                 {
                     throw new UpdateException(Localization.DateChangedMessage, UpdateExceptionCode.TIME_BACKWARDS);
                 }
@@ -668,11 +665,11 @@ namespace Velverix.MediaSync.WpfClient40.Code
             }
         }
 
-        public void fileDownloading()
+        public void FileDownloading()
         {
-            if (!showedDownloadBaloon)
+            if (!showedDownloadBalloon)
             {
-                showedDownloadBaloon = true;
+                showedDownloadBalloon = true;
                 mainWindow.mediaSyncNotifyIcon.ShowBalloonTip(Localization.DownloadingFiles, Localization.Update, BalloonIcon.Info);
             }
         }

@@ -432,7 +432,7 @@ namespace Velverix.MediaSync.WpfClient40.Database
             }
         }
 
-        public static List<HistoryEntity> GetNotSentHistries()
+        public static List<HistoryEntity> GetNotSentHistories()
         {
             lock (Sync)
             using (var db = Open())
