@@ -23,8 +23,7 @@ namespace Velverix.MediaSync.WpfClient40.Models
 		{
 		}
 
-		public MessageLayerJSON(global::WpfClient40.DB.Entities.MessageLayerEntity entity)
-
+		public MessageLayerJSON(MessageLayerEntity entity)
 		{
 			if (entity.StartDate.HasValue)
 				StartDate = entity.StartDate.Value.GetDateTime();
@@ -60,7 +59,7 @@ namespace Velverix.MediaSync.WpfClient40.Models
 			if (EndTime.HasValue)
 				e.EndTime = (long)EndTime.Value.TotalMilliseconds;
 			e.HowOftenMedia = HowOftenMedia == 0 ? null : HowOftenMedia;
-			e.HowOftenMinutes = HowOftenMinutes == 0 ? null : HowOftenMinutes; ;
+			e.HowOftenMinutes = HowOftenMinutes == 0 ? null : HowOftenMinutes;
 			e.OncePlay = OncePlay ? 1 : 0;
 			e.StartStopDays = StartStopDays;
 

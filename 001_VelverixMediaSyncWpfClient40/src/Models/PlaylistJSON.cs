@@ -3,7 +3,7 @@ namespace Velverix.MediaSync.WpfClient40.Models
 	using System.Collections.Generic;
 	using global::WpfClient40.DB.Entities;
 
-	public class PlaylistJSON : global::WpfClient40.DB.Entities.PlaylistEntity
+	public class PlaylistJSON : PlaylistEntity
 	{
 		/// <summary>
 		/// These are possible playlist states; nothing here assigns them.
@@ -18,7 +18,7 @@ namespace Velverix.MediaSync.WpfClient40.Models
 		/// <summary>
 		/// The copy leaves out FileIds, so the file list is not stored with the entity.
 		/// </summary>
-		public global::WpfClient40.DB.Entities.PlaylistEntity GetEntity()
+		public PlaylistEntity GetEntity()
 		{
 			return new PlaylistEntity()
 			{

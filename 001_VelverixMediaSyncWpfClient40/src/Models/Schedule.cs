@@ -23,10 +23,9 @@ namespace Velverix.MediaSync.WpfClient40.Models
 		public List<VolumeLayerEntity> GetVolumeLayerEntity()
 		{
 			var list = new List<VolumeLayerEntity>();
-			foreach (var l in VolumeLayer)
+			foreach (var layer in VolumeLayer)
 			{
-				var li = l.GetVolumeLevels();
-				list.AddRange(li);
+				list.AddRange(layer.GetVolumeLevels());
 			}
 			return list;
 		}
