@@ -227,7 +227,6 @@ namespace Velverix.MediaSync.WpfClient40.Code {
                 // restored after it, so up to FAILED_MEDIA_COUNT missing files in a row are
                 // skipped before the error reaches the listener.
                 int failed = failedToPlayMedias + 1;
-                failedToPlayMedias = failed;
                 mp_Completed(sender, e);
                 failedToPlayMedias = failed;
             }

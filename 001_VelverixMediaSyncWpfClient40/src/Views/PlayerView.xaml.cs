@@ -85,11 +85,10 @@ namespace Velverix.MediaSync.WpfClient40.Views
 
                     // Positions are in seconds. For example, 75 shows as 01:15. The mm format
                     // wraps after an hour.
-                    TimeSpan currentDate = new TimeSpan(0, 0, progress.Position);
-                    TimeSpan maxDate = new TimeSpan(0, 0, progress.MaxPosition);
-                    currentDate.ToString();
-                    this.seekBarCurrentTime.Text = currentDate.ToString(@"mm\:ss");
-                    this.seekBarTotalTime.Text = maxDate.ToString(@"mm\:ss");
+                    TimeSpan currentTime = new TimeSpan(0, 0, progress.Position);
+                    TimeSpan maxTime = new TimeSpan(0, 0, progress.MaxPosition);
+                    this.seekBarCurrentTime.Text = currentTime.ToString(@"mm\:ss");
+                    this.seekBarTotalTime.Text = maxTime.ToString(@"mm\:ss");
                 }
 
                 if (progress.IsMuted)
