@@ -18,7 +18,7 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
         private readonly object lockObject = new object();
 
         public MediaSyncTimer(MainWindow mainWindow)
-		{
+        {
             this.mainWindow = mainWindow;
 
             mainTimer = new Timer(1000);
@@ -29,10 +29,10 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
 
             timers = new List<ITimer>();
             timers.Add(new PlayDayTimer(mainWindow));
-                      timers.Add(new VolumeTimer());
+            timers.Add(new VolumeTimer());
 
             UpdateTimer();
-		}
+        }
 
         private void timer_Elapsed(object sender, ElapsedEventArgs e)
         {

@@ -10,10 +10,10 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
         public DateTime EventDate { get; private set; }
         public EventType Type { get; private set; }
 
-        public PlayDayEvent(DateTime date, long miliTime, EventType type)
+        public PlayDayEvent(DateTime date, long milliTime, EventType type)
         {
-            // Only the time of day is taken from miliTime; the date comes from the date argument.
-            var time = miliTime.GetDateTime().TimeOfDay;
+            // Only the time of day is taken from milliTime; the date comes from the date argument.
+            var time = milliTime.GetDateTime().TimeOfDay;
 
             // Building the value from whole seconds drops any sub-second part of the stored time.
             EventDate = new DateTime(date.Year, date.Month, date.Day, time.Hours, time.Minutes, time.Seconds);

@@ -24,13 +24,13 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
         private MainWindow mainWindow;
 
         public PlayDayTimer(MainWindow mainWindow)
-		{
+        {
             this.mainWindow = mainWindow;
 
             Enabled = false;
 
             UpdateTimer();
-		}
+        }
 
         public void Timer_Elapsed()
         {
@@ -45,11 +45,11 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
                     {
                         // Dispatcher.Invoke blocks the timer thread, and so the shared lock, until
                         // the UI thread has run the call.
-                        mainWindow.Dispatcher.Invoke(new Action(( ) => { mainWindow.playerView.StartMediaService(); }));
+                        mainWindow.Dispatcher.Invoke(new Action(() => { mainWindow.playerView.StartMediaService(); }));
                     }
                     else
                     {
-                        mainWindow.Dispatcher.Invoke(new Action(( ) => { mainWindow.playerView.StopMediaService(); }));
+                        mainWindow.Dispatcher.Invoke(new Action(() => { mainWindow.playerView.StopMediaService(); }));
                     }
                     CheckNextEvent();
                 }
@@ -67,7 +67,7 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
             if (ShouldPlayNow())
             {
                 Log.Debug("should play");
-                mainWindow.Dispatcher.Invoke(new Action(( ) => { mainWindow.playerView.StartMediaService(); }));
+                mainWindow.Dispatcher.Invoke(new Action(() => { mainWindow.playerView.StartMediaService(); }));
             }
             else
             {

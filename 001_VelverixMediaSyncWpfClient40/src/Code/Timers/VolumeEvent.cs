@@ -10,9 +10,9 @@ namespace Velverix.MediaSync.WpfClient40.Code.Timers
         public DateTime EventDate { get; private set; }
         public double Volume { get; private set; }
 
-        public VolumeEvent(DateTime date, long miliTime, long volumeLevel)
+        public VolumeEvent(DateTime date, long milliTime, long volumeLevel)
         {
-            var time = miliTime.GetDateTime().TimeOfDay;
+            var time = milliTime.GetDateTime().TimeOfDay;
 
             EventDate = new DateTime(date.Year, date.Month, date.Day, time.Hours, time.Minutes, time.Seconds);
             // The stored level is divided by ten, e.g. 7 becomes 0.7.
