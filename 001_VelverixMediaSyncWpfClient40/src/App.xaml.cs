@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Velverix.MediaSync.WpfClient40.Code;
+using Velverix.MediaSync.WpfClient40.Properties;
 using Velverix.MediaSync.WpfClient40.Version;
 using Microsoft.Win32;
 using System.Security.Cryptography.X509Certificates;
@@ -143,8 +144,8 @@ namespace Velverix.MediaSync.WpfClient40 {
                 var match = regex.Match(arg);
                 if (match.Success) {
                     int soundDeviceVersion = Int32.Parse(match.Groups[1].Value);
-                    global::Velverix.MediaSync.WpfClient40.Properties.Settings.Default.SoundDeviceVersion = soundDeviceVersion;
-                    global::Velverix.MediaSync.WpfClient40.Properties.Settings.Default.Save();
+                    Settings.Default.SoundDeviceVersion = soundDeviceVersion;
+                    Settings.Default.Save();
                 }
             }
         }

@@ -29,9 +29,9 @@ namespace WpfClient40.DB
         public MediaSyncDbContext()
             : base("MSConnectionString")
         {
-             // Navigation properties load on first access, which only works while this context is
-             // still alive.
-             Configuration.LazyLoadingEnabled = true;
+            // Navigation properties load on first access, which only works while this context is
+            // still alive.
+            Configuration.LazyLoadingEnabled = true;
 
             lock (schemaLock)
             {

@@ -1,4 +1,3 @@
-using Velverix.MediaSync.WpfClient40.Player;
 using System;
 
 namespace Velverix.MediaSync.WpfClient40.Player

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,7 +14,7 @@ namespace Velverix.MediaSync.WpfClient40.Views
         /// Holds the climates from the database and backs the climate list box, so item Ids map to
         /// bits of the saved climate mask.
         /// </summary>
-        private System.Collections.Generic.List<MusicClimateEntity> musicClimates;
+        private List<MusicClimateEntity> musicClimates;
 
         public FilterView()
         {
