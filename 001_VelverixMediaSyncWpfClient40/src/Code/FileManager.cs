@@ -48,7 +48,7 @@ namespace Velverix.MediaSync.WpfClient40.Code
 
                 string token = Settings.Default.Token;
                 string address = VersionInfo.HostUrl + "/update?token=" + token + "&filename=" + Uri.EscapeDataString(media.FileName);
-                Byte[] decryptedData;
+                Byte[] downloadedData;
                 using (WebClient client = new WebClient())
                 {
                     if(!String.IsNullOrEmpty(Settings.Default.ProxyServer) && !String.IsNullOrEmpty(Settings.Default.ProxyPort))
@@ -57,19 +57,19 @@ namespace Velverix.MediaSync.WpfClient40.Code
                         client.Proxy = proxy;
                     }
 
-                    decryptedData = client.DownloadData(address);
+                    downloadedData = client.DownloadData(address);
                 }
 
                 Log.Debug("Finished downloading");
                 // Hash is taken over the plain downloaded bytes, and only matching data is
                 // encrypted and written, so a bad download leaves no file and is retried on the
                 // next update.
-                string hash = decryptedData.GetMd5Hash();
+                string hash = downloadedData.GetMd5Hash();
 
                 if (media.Hash.Equals(hash))
                 {
-                    Byte[] data = cipher.Encrypt(decryptedData);
-                    File.WriteAllBytes(filePath, data);
+                    Byte[] encryptedData = cipher.Encrypt(downloadedData);
+                    File.WriteAllBytes(filePath, encryptedData);
                     return true;
                 }
                 else
